@@ -204,7 +204,7 @@ namespace DirectoryAutoBackUp
 
                 ReadFilesFinish?.Invoke();
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
                 Log("عملیات شناسایی توسط کاربر متوقف گردید");
                 Console.WriteLine("The read operation was canceled.");
@@ -238,6 +238,7 @@ namespace DirectoryAutoBackUp
 
             // اجرای عملیات به صورت همزمان
             await Task.WhenAll(sourceTask, destTask);
+            cancellationToken.ThrowIfCancellationRequested();
 
             progress?.Report(("آغاز یافتن فایلهای جدید", prvReadProgress));
             await GetNewAndModifiedFiles(progress); // شناسایی فایل‌های جدید و تغییر یافته
@@ -436,9 +437,6 @@ namespace DirectoryAutoBackUp
                         this.ExceptionListFiles.Add(file);
                     }
                 }
-                // This raises CopyFilesFinish, and StartCopy raises it again after the task
-                // returns, so a finished copy fires the event twice.
-                this.CopyFilesFinish?.Invoke();
                 return true;
             }
             catch (Exception ex)

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DirectoryAutoBackUp
+{
+    public partial class App : Application
+    {
+    }
+}
