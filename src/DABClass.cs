@@ -233,8 +233,8 @@ namespace DirectoryAutoBackUp
 
             // Both scans run in parallel and both add to prvReadProgress with plain +=, so the
             // totals they report can interleave in any order.
-            var sourceTask = Task.Run(async () => GetSourceDirectories(progress));
-            var destTask = Task.Run(async () => GetBackupDirectories(progress));
+            var sourceTask = Task.Run(() => GetSourceDirectories(progress));
+            var destTask = Task.Run(() => GetBackupDirectories(progress));
 
             // اجرای عملیات به صورت همزمان
             await Task.WhenAll(sourceTask, destTask);
@@ -242,6 +242,7 @@ namespace DirectoryAutoBackUp
 
             progress?.Report(("آغاز یافتن فایلهای جدید", prvReadProgress));
             await GetNewAndModifiedFiles(progress); // شناسایی فایل‌های جدید و تغییر یافته
+            cancellationToken.ThrowIfCancellationRequested();
         }
 
         public async Task<Tuple<ObservableCollection<string>, ObservableCollection<string>>> GetSourceDirectories(IProgress<(string, double)> progress)

@@ -46,12 +46,15 @@ namespace DirectoryAutoBackUp
 
 
             //بررسی ورود اولیه
-            if (IsFirstLogin == true)
+            bool isFirstLogin = IsFirstLogin;
+            if (isFirstLogin == true)
                 this.uxLable_Menu_MouseLeftButtonUp(null, null);
 
 
 
-            Load();
+            // تایید تنظیمات در ورود اولیه بررسی را آغاز کرده است
+            if (!isFirstLogin || IsFirstLogin)
+                Load();
         }
         private void logrefresh()
         {
@@ -166,7 +169,7 @@ namespace DirectoryAutoBackUp
 
                 // محاسبه حجم تغییرات
                 var totalSize = pubDABClass.CalculateTotalSizeAsync().Result.Item1;
-                this.uxSizeLabel.Content = "حجم: " + totalSize.ToString("#,#") + " MB";
+                this.uxSizeLabel.Content = "حجم: " + totalSize.ToString("#,0") + " MB";
 
                 // تغییر شاخص‌ها
                 ChangeIndex(StepMode.Detect, Visibility.Collapsed);

@@ -74,13 +74,13 @@ namespace DirectoryAutoBackUp
 
         private void uxGrid_BrowseButtonStart_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // Loops until a non-empty folder different from the backup path is picked. An empty
-            // FolderName restarts the loop, so the dialog opens again each time.
+            // Loops until a non-empty folder different from the backup path is picked, or the
+            // picker is cancelled. An empty FolderName restarts the loop.
             while (true)
             {
                 openFolderDialog = new OpenFolderDialog();
                 openFolderDialog.FolderName = this.uxSourcePathTextBox.Text;
-                openFolderDialog.ShowDialog();
+                if (openFolderDialog.ShowDialog() != true) break;
 
                 if (string.IsNullOrEmpty(openFolderDialog.FolderName))
                 {
@@ -108,7 +108,7 @@ namespace DirectoryAutoBackUp
             {
                 openFolderDialog = new OpenFolderDialog();
                 openFolderDialog.FolderName = this.uxBackupPathTextBox.Text;
-                openFolderDialog.ShowDialog();
+                if (openFolderDialog.ShowDialog() != true) break;
 
                 if (string.IsNullOrEmpty(openFolderDialog.FolderName))
                 {

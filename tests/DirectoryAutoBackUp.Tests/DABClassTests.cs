@@ -126,21 +126,38 @@ namespace DirectoryAutoBackUp.Tests
             Assert.Empty(dab.SuccessCopyFiles);
         }
 
-        [Fact]
-        public async Task Stopped_scan_logs_the_stop_and_never_finishes()
+        [Theory]
+        [InlineData("آغاز عملیات شناسایی فایل ها")]
+        [InlineData("آغاز یافتن فایلهای جدید")]
+        public async Task Stopped_scan_logs_the_stop_and_never_finishes(string stopAt)
         {
             var dab = this.MakeFolders();
             bool finished = false;
             dab.ReadFilesFinish += () => finished = true;
             var stopLogged = LogEntryAsync(dab, "عملیات شناسایی توسط کاربر متوقف گردید");
-            bool first = true;
-            dab.StartRead(new ActionProgress<(string, double)>(_ =>
+            dab.StartRead(new ActionProgress<(string, double)>(report =>
             {
-                if (first) { first = false; dab.StopRead(); }
+                if (report.Item1 == stopAt) dab.StopRead();
             }));
 
             await stopLogged;
             Assert.False(finished);
+        }
+
+        [Fact]
+        public async Task Scan_of_a_missing_backup_folder_logs_the_error_and_never_finishes()
+        {
+            var dab = this.MakeFolders();
+            Directory.Delete(this.backup, true);
+            bool finished = false;
+            dab.ReadFilesFinish += () => finished = true;
+            var error = new TaskCompletionSource();
+            dab.LogStatusEvent += log => { if (log.Message.StartsWith("در پردازش خطایی رخ داده است")) error.TrySetResult(); };
+            dab.StartRead(null);
+
+            await error.Task.WaitAsync(Timeout);
+            Assert.False(finished);
+            Assert.Empty(dab.FilesNewAndModified);
         }
 
         [Fact]
