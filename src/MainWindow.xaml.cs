@@ -168,7 +168,7 @@ namespace DirectoryAutoBackUp
                 this.uxNewOrModifiayLabel.Content = $"تغییرات فایل: {pubDABClass.FilesNewAndModified.Count}";
 
                 // محاسبه حجم تغییرات
-                var totalSize = pubDABClass.CalculateTotalSizeAsync().Result.Item1;
+                var totalSize = pubDABClass.CalculateTotalSizeAsync().Result.TotalSizeInMB;
                 this.uxSizeLabel.Content = "حجم: " + totalSize.ToString("#,0") + " MB";
 
                 // تغییر شاخص‌ها
@@ -197,12 +197,12 @@ namespace DirectoryAutoBackUp
 
 
                 // Create a progress reporter
-                var progress = new Progress<(string message, double progress, TimeSpan ElapsedTime)>(report =>
+                var progress = new Progress<(string message, double progress, TimeSpan estimatedTimeLeft)>(report =>
                 {
                     // Update the UI with the progress report
                     this.uxProgressBar_File.Value = report.progress;
                     this.uxProgressBar_FilePath.Content = report.message ?? "";
-                    this.uxProgressTimeLabel.Content = $"{report.ElapsedTime:mm\\:ss}  {report.progress:F2}%";
+                    this.uxProgressTimeLabel.Content = $"{report.estimatedTimeLeft:mm\\:ss}  {report.progress:F2}%";
                 });
 
                 try
