@@ -413,7 +413,7 @@ namespace DirectoryAutoBackUp
                         // The byte total is rebuilt from the GB figure, so a batch of 524288000
                         // bytes gives 0.48828125 GB and back again 524288000, making a
                         // 104857600-byte copy 20 percent.
-                        double percentCompleted = totalSizeInGB > 0 ? (double)copiedSize / (totalSizeInGB * 1024 * 1024 * 1024) * 100 : 100;
+                        double percentCompleted = totalSizeInGB > 0 ? copiedSize / (totalSizeInGB * 1024 * 1024 * 1024) * 100 : 100;
                         TimeSpan elapsed = DateTime.Now - startTime;
                         TimeSpan estimatedTimeLeft = TimeSpan.Zero;
                         // When every new file is empty, the size is zero and the percentage is
